@@ -343,7 +343,7 @@ namespace changeScreen_conf
 
         private bool fillProcessList()
         {
-            process = System.Diagnostics.Process.GetProcesses();
+            process = Process.GetProcesses();
 
             foreach (Process p in process)
             {

@@ -25,7 +25,7 @@ namespace changeScreen_conf
 
             }
             else
-            Application.Run(new frmConfigure());
+            Application.Run(new Form1());
         }
     }
 }

@@ -4,7 +4,7 @@ using System;
 using System.Windows.Forms;
 using System.Drawing;
 
-using Utilities;
+using GradientFill = changeScreen_conf.Utilities.GradientFill;
 
 #endregion
 
