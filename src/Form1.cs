@@ -592,7 +592,6 @@ namespace changeScreen_conf
                 // Gives the drawing thread time to see bThread cleared and release the screen DC.
                 Thread.Sleep(1000);
             }
-            Application.Exit();
         }
 
         
