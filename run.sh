@@ -5,7 +5,7 @@ set -e
 cd "$(dirname "$0")"
 mkdir -p stubs/bin /Windows/Startup
 gcc -shared -fPIC -o stubs/bin/libtoolhelp.so stubs/toolhelp.c
-gcc -shared -fPIC -o stubs/bin/libcoredll.so stubs/coredll.c
+gcc -shared -fPIC -o stubs/bin/libcoredll.so stubs/coredll.c -lX11 -l:libgdiplus.so.0
 gcc -o stubs/bin/changeScreen.exe stubs/changeScreen.c
 if ! cmp -s stubs/bin/changeScreen.exe /Windows/changeScreen.exe; then
     rm -f /Windows/changeScreen.exe

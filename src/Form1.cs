@@ -512,8 +512,8 @@ namespace changeScreen_conf
             Rectangle r = new Rectangle();
             while (bThread)
             {
-                sActive = new StringBuilder(GetWindowTextLength(hActive) + 1);
                 hActive = GetForegroundWindow();
+                sActive = new StringBuilder(GetWindowTextLength(hActive) + 1);
                 int ret = GetWindowText(hActive, sActive, sActive.Capacity);
                 sApp = sActive.ToString().ToLower();
                 sSize = g.MeasureString(sApp, f).ToSize();

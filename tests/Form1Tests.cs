@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Threading;
@@ -230,6 +231,25 @@ namespace changeScreen_conf.Tests
                 MethodInfo onClick = typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance);
                 string[] shown = AnswerMessageBox(delegate() { onClick.Invoke(help, new object[] { EventArgs.Empty }); });
                 Assert.Equal("Help", shown[0]);
+            }
+        }
+
+        [Fact]
+        public void ShowAppNamesReadsTheForegroundTitle()
+        {
+            using (Form1 form = Open())
+            {
+                Cursor.Position = form.PointToScreen(new Point(form.ClientSize.Width / 2, form.ClientSize.Height / 2));
+                Click(form, "button3");
+                Assert.Equal("Stop", Field<Button>(form, "button3").Text);
+                for (int i = 0; i < 50 && form.hActive == IntPtr.Zero; i++)
+                    Thread.Sleep(100);
+                // The first pass, well before the next one a second later, reads the whole title.
+                Thread.Sleep(300);
+                Assert.Equal("changescreen config", form.sApp);
+
+                Click(form, "button3");
+                Assert.True(Field<Thread>(form, "thread").Join(3000));
             }
         }
     }
