@@ -101,6 +101,7 @@ namespace changeScreen_conf.Tests
         [Fact]
         public void OpeningReadsTheConfigAndEndsTheHelper()
         {
+            EndHelpers();
             File.WriteAllText(Config, "1\r\nopera\r\nalbum");
             System.Diagnostics.Process helper = StartHelper();
             using (Form1 form = new Form1())
