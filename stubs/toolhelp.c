@@ -24,13 +24,20 @@ void *CreateToolhelp32Snapshot(unsigned int flags, unsigned int processid)
     return 0;
 }
 
-int CloseToolhelp32Snapshot(void *handle)
+/* The listing behind handle, or NULL when handle is not an open snapshot. */
+static DIR *snapshot(void *handle)
 {
     long i = (long)handle - 1;
-    if (i < 0 || i >= MAX_SNAPSHOTS || snapshots[i] == NULL)
+    return i >= 0 && i < MAX_SNAPSHOTS ? snapshots[i] : NULL;
+}
+
+int CloseToolhelp32Snapshot(void *handle)
+{
+    DIR *dir = snapshot(handle);
+    if (dir == NULL)
         return 0;
-    closedir(snapshots[i]);
-    snapshots[i] = NULL;
+    closedir(dir);
+    snapshots[(long)handle - 1] = NULL;
     return 1;
 }
 
@@ -58,11 +65,11 @@ static void put_uint(unsigned char *pe, int offset, unsigned int value)
 /* Fills pe with the next process whose executable link can be read; 0 at the end. */
 int Process32Next(void *handle, unsigned char *pe)
 {
-    long i = (long)handle - 1;
+    DIR *dir = snapshot(handle);
     struct dirent *d;
-    if (i < 0 || i >= MAX_SNAPSHOTS || snapshots[i] == NULL)
+    if (dir == NULL)
         return 0;
-    while ((d = readdir(snapshots[i])) != NULL) {
+    while ((d = readdir(dir)) != NULL) {
         char path[64], exe[4096];
         char *end;
         unsigned long pid = strtoul(d->d_name, &end, 10);
@@ -73,7 +80,8 @@ int Process32Next(void *handle, unsigned char *pe)
         if (n <= 0)
             continue;
         exe[n] = '\0';
-        const char *name = strrchr(exe, '/') ? strrchr(exe, '/') + 1 : exe;
+        const char *slash = strrchr(exe, '/');
+        const char *name = slash ? slash + 1 : exe;
 
         memset(pe + 4, 0, ENTRY_SIZE - 4);
         put_uint(pe, 8, (unsigned int)pid);
@@ -87,9 +95,9 @@ int Process32Next(void *handle, unsigned char *pe)
 
 int Process32First(void *handle, unsigned char *pe)
 {
-    long i = (long)handle - 1;
-    if (i < 0 || i >= MAX_SNAPSHOTS || snapshots[i] == NULL)
+    DIR *dir = snapshot(handle);
+    if (dir == NULL)
         return 0;
-    rewinddir(snapshots[i]);
+    rewinddir(dir);
     return Process32Next(handle, pe);
 }
