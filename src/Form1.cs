@@ -87,7 +87,7 @@ namespace changeScreen_conf
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            if (disposing && components != null)
+            if (disposing)
             {
                 // Clearing bThread ends the title-drawing loop at its next check.
                 bThread = false;
@@ -98,7 +98,8 @@ namespace changeScreen_conf
                 p.Dispose();
                 f.Dispose();
 
-                components.Dispose();
+                if (components != null)
+                    components.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -384,7 +385,7 @@ namespace changeScreen_conf
 
         private void menuItem2_Click(object sender, EventArgs e)
         {
-            StreamWriter w;
+            StreamWriter w = null;
             //check for startup changes
             if (bStartup != chkStartup.Checked)
             {
@@ -414,15 +415,16 @@ namespace changeScreen_conf
                 //save exceptions file
                 if (exceptionsChanged() || b180 != chk180.Checked)
             {
-                w = new StreamWriter("\\Windows\\changescreen.config", false);
                 try
                 {
+                    w = new StreamWriter("\\Windows\\changescreen.config", false);
                     w.Write(getExceptions());
                     w.Close();
                 }
                 catch (Exception e2)
                 {
-                    w.Close(); 
+                    if (w != null)
+                        w.Close(); 
                     MessageBox.Show("There was an error saving the exceptions list!\r\n\r\nError: "+e2.Message); 
                     // After a failed write the list is reset to the last loaded names and the form
                     // stays open.

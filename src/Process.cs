@@ -46,12 +46,13 @@ namespace changeScreen_conf
 			}
 			catch (Exception x)
 			{
-				// Rethrowing leaves the snapshot open, because CloseToolhelp32Snapshot runs only
-				// on the normal path.
 				throw new Exception("Exception: " + x.Message);
 			}
-			// close snapshot
-			CloseToolhelp32Snapshot(hSnapshot);
+			finally
+			{
+				// close snapshot
+				CloseToolhelp32Snapshot(hSnapshot);
+			}
 			
 			return (Process[])processes.ToArray(typeof(Process));
 		}
@@ -62,9 +63,8 @@ namespace changeScreen_conf
 		public void Kill()
 		{
 			IntPtr hProcess = OpenProcess(PROCESS_TERMINATE ,false, (int)processId);
-			// OpenProcess returns zero on failure, not -1, so this check lets a null handle
-			// through to TerminateProcess.
-			if(hProcess != (IntPtr)INVALID_HANDLE_VALUE)
+			// OpenProcess returns zero on failure.
+			if(hProcess != IntPtr.Zero)
 			{
 				bool success = TerminateProcess(hProcess, 0);
 				CloseHandle(hProcess);
@@ -206,9 +206,8 @@ namespace changeScreen_conf
 
 			private static string GetString(byte[] aData, int Offset, int Length)
 			{
-                // Length is given in characters but used here as a byte count, so only the first
-                // 130 characters of the name buffer are decoded.
-                String s = Encoding.Unicode.GetString(aData, Offset, Length);
+                // Length is given in characters, two bytes each.
+                String s = Encoding.Unicode.GetString(aData, Offset, Length * sizeof(char));
 				return s;
 			}
 

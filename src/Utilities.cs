@@ -190,8 +190,6 @@ namespace changeScreen_conf
             {
                 using (Graphics gximg = Graphics.FromImage(image))
                 {
-                    IntPtr hdc_screen = gx.GetHdc();
-                    IntPtr hdc_objetoADibujar = gximg.GetHdc();
                     BlendFunction blend = new BlendFunction();
                     blend.BlendOp = (byte)BlendOperation.AC_SRC_OVER; //Only AC_SRC_OVER is supported.  Alpha bitmaps don't use a source alpha constant.
                     blend.BlendFlags = (byte)BlendFlags.Zero; // must be zero
@@ -203,6 +201,9 @@ namespace changeScreen_conf
                     gx.DrawImage(image, new Rectangle(0, 0, image.Width - 2, image.Height - 2), // horizon rectangle square
                     new Rectangle(0, 0, image.Width - 2, image.Height - 2), // source rectangle
                     GraphicsUnit.Pixel);
+                    // gx can draw only while its device context is not held.
+                    IntPtr hdc_screen = gx.GetHdc();
+                    IntPtr hdc_objetoADibujar = gximg.GetHdc();
                     // The whole source image is squeezed into a destination one pixel high, so
                     // each of the two rows is a vertical shrink of the full image.
                     AlphaBlend(
@@ -234,14 +235,20 @@ namespace changeScreen_conf
             {
                 Bitmap destBmp = new Bitmap(destWidth, destHeight, PixelFormat.Format16bppRgb555);
                 Graphics gx = Graphics.FromImage(destBmp);
+                Graphics gxSource = Graphics.FromImage(source);
                 IntPtr hdc_dest = gx.GetHdc();//Obtengo el puntero para copiar la fuente
+                IntPtr hdc_source = gxSource.GetHdc();
 
                 // The source is copied straight into destBmp with no scaling, so a source smaller
                 // than destWidth x destHeight leaves the rest of destBmp as it was created.
-                BitBlt(hdc_dest, 0, 0, destBmp.Width, destBmp.Height, source.GetHbitmap(), 0, 0, i);
-                dest.DrawImage(destBmp, destX, destY);
+                BitBlt(hdc_dest, 0, 0, destBmp.Width, destBmp.Height, hdc_source, 0, 0, i);
+                gxSource.ReleaseHdc(hdc_source);
+                // ReleaseHdc writes the copied pixels back into destBmp, so it comes before drawing.
                 gx.ReleaseHdc(hdc_dest);
+                dest.DrawImage(destBmp, destX, destY);
+                gxSource.Dispose();
                 gx.Dispose();
+                destBmp.Dispose();
             }
             /// <summary>
             /// Inverts each channel pixel by pixel: 255 - value, so (10, 200, 255) becomes (245,
@@ -263,20 +270,22 @@ namespace changeScreen_conf
             }
 
             /// <summary>
-            /// Inverts every byte of the encoded PNG stream, headers included, and then decodes the
-            /// result again.
+            /// Inverts every byte of the pixel data in the encoded BMP stream, leaving its headers
+            /// as they are, and then decodes the result again.
             /// </summary>
             public static void DrawInverse2(Graphics dest, int destX, int destY, int destWidth, int destHeight, Bitmap source, int srcX, int srcY)
             {
                 MemoryStream fs = new MemoryStream();
-                source.Save(fs, ImageFormat.Png);
+                source.Save(fs, ImageFormat.Bmp);
                 byte[] img = fs.ToArray();
-                byte[] img2 = new byte[img.Length];
-                for (int i = 0; i < img.Length; i++)
+                byte[] img2 = (byte[])img.Clone();
+                // Bytes 10 to 13 of the BMP file header hold the offset of the pixel data.
+                for (int i = BitConverter.ToInt32(img, 10); i < img.Length; i++)
                     img2[i] = Convert.ToByte(255 - img[i]);
                 MemoryStream fs2 = new MemoryStream(img2);
                 Bitmap source2 = new Bitmap(fs2);
                 dest.DrawImage(source2, destX, destY);
+                source2.Dispose();
                 fs.Close();
                 fs2.Close();
             }
