@@ -227,11 +227,11 @@ namespace changeScreen_conf
             }
 
             /// <summary>
-            /// The raster operation comes from i (for example NOTSRCCOPY to invert or SRCCOPY to
-            /// copy); srcX and srcY are not used and the copy always starts at the top-left corner
-            /// of the source.
+            /// The raster operation comes from rasterOperation (for example NOTSRCCOPY to invert or
+            /// SRCCOPY to copy); srcX and srcY are not used and the copy always starts at the
+            /// top-left corner of the source.
             /// </summary>
-            public static void DrawInverse(Graphics dest, int destX, int destY, int destWidth, int destHeight, Bitmap source, int srcX, int srcY, int i)
+            public static void DrawInverse(Graphics dest, int destX, int destY, int destWidth, int destHeight, Bitmap source, int srcX, int srcY, int rasterOperation)
             {
                 Bitmap destBmp = new Bitmap(destWidth, destHeight, PixelFormat.Format16bppRgb555);
                 Graphics gx = Graphics.FromImage(destBmp);
@@ -241,7 +241,7 @@ namespace changeScreen_conf
 
                 // The source is copied straight into destBmp with no scaling, so a source smaller
                 // than destWidth x destHeight leaves the rest of destBmp as it was created.
-                BitBlt(hdc_dest, 0, 0, destBmp.Width, destBmp.Height, hdc_source, 0, 0, i);
+                BitBlt(hdc_dest, 0, 0, destBmp.Width, destBmp.Height, hdc_source, 0, 0, rasterOperation);
                 gxSource.ReleaseHdc(hdc_source);
                 // ReleaseHdc writes the copied pixels back into destBmp, so it comes before drawing.
                 gx.ReleaseHdc(hdc_dest);
