@@ -366,7 +366,7 @@ namespace changeScreen_conf
                 public ushort Green;
                 public ushort Blue;
                 public ushort Alpha;
-                public TRIVERTEX(int x, int y, Color color) : this(x, y, (ushort)color.R, (ushort)color.G, (ushort)color.B, (ushort)color.A) { }
+                public TRIVERTEX(int x, int y, Color color) : this(x, y, color.R, color.G, color.B, color.A) { }
                 public TRIVERTEX(int x, int y, ushort red, ushort green, ushort blue, ushort alpha)
                 {
                     this.x = x;
