@@ -516,7 +516,7 @@ namespace changeScreen_conf
             {
                 hActive = GetForegroundWindow();
                 sActive = new StringBuilder(GetWindowTextLength(hActive) + 1);
-                int ret = GetWindowText(hActive, sActive, sActive.Capacity);
+                GetWindowText(hActive, sActive, sActive.Capacity);
                 sApp = sActive.ToString().ToLower();
                 sSize = g.MeasureString(sApp, f).ToSize();
 

@@ -66,7 +66,7 @@ namespace changeScreen_conf
 			// OpenProcess returns zero on failure.
 			if(hProcess != IntPtr.Zero)
 			{
-				bool success = TerminateProcess(hProcess, 0);
+				TerminateProcess(hProcess, 0);
 				CloseHandle(hProcess);
 			}			
 		}
@@ -207,8 +207,7 @@ namespace changeScreen_conf
 			private static string GetString(byte[] aData, int Offset, int Length)
 			{
                 // Length is given in characters, two bytes each.
-                String s = Encoding.Unicode.GetString(aData, Offset, Length * sizeof(char));
-				return s;
+                return Encoding.Unicode.GetString(aData, Offset, Length * sizeof(char));
 			}
 
 			private static void SetString(byte[] aData, int Offset, string Value)
