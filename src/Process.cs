@@ -275,7 +275,6 @@ namespace changeScreen_conf
 		private const int TH32CS_SNAPNOHEAPS        = 0x40000000;
 		private const int TH32CS_SNAPPROCESS        = 0x00000002;
 		private const int PROCESS_TERMINATE         = 0x0001;
-		private const int INVALID_HANDLE_VALUE      = -1;
 
 		// enum process
 		[DllImport("toolhelp.dll", CharSet=System.Runtime.InteropServices.CharSet.Unicode)]
